@@ -1,8 +1,6 @@
-using ALVITIA.Commands;
 using ALVITIA.Logging;
 using ALVITIA.Standard;
 using ALVITIA.Standard.Concurrent;
-using ALVITIA.Standard.Extensions;
 using System;
 using System.Collections.Immutable;
 using System.IO;

@@ -12,7 +12,7 @@ namespace ALVITIA.Standard
         /// </summary>
         public static void UserSelectServer(IBaseWindowHandle window_context, Action<Server> on_result)
         {
-            ServerCollection servers = Platform.ApplicationInfo.GetServerCollection();
+            ServerCollection servers = Platform.ApplicationDetails.GetServerCollection();
 
             ImmutableArray<string> servernames = servers.Select(m => m.DisplayName).ToImmutableArray();
 

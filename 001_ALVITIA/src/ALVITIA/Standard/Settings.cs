@@ -1,34 +1,18 @@
 using System;
 using System.IO;
 using ALVITIA;
-using DK_PCL;
 using System.Collections.Generic;
 using ALVITIA.Logging;
-using ALVITIA.Services.Auth;
-using ALVITIA.Services.Auth.Roles;
 using System.Collections.Immutable;
-using ALVITIA.Diagnostics;
 using System.Runtime.CompilerServices;
 using ALVITIA.Ioc;
 using System.Threading;
-using DK_Serialization;
-using ALVITIA.Services.Connectors;
-using ALVITIA.Services.Sync;
 using System.Linq;
 using System.Reactive;
-using ALVITIA.GeoInformation;
-using ALVITIA.Services.Telnet;
-using ALVITIA.Scheduler;
 using System.Text;
 using System.Security.Cryptography;
-using ALVITIA.Diagnostics.Tuning;
-using ALVITIA.Diagnostics.Tracking;
-using ALVITIA.Diagnostics.Features;
 using System.Reactive.Linq;
-using ALVITIA.Dictionaries;
-using ALVITIA.Net;
 using System.Reactive.Disposables;
-using ALVITIA.Platforms;
 
 
 namespace ALVITIA.Standard {
@@ -477,7 +461,7 @@ namespace ALVITIA.Standard {
                 var user = _wrapper.GetCurrentUser();
                 var guid = user.user_guid;
                 var user_company = user.user_companies.DefaultValue;
-                var user_role = user.user_roles.DefaultValue.DefaultValue;
+                var user_role = user.user_roles.DefaultValue;
                 var app_name = Platform.ApplicationDetails.AppNameShort;
                 var language = _wrapper.GetLanguage();
                 var manufacturer = Platform.HardwareDetails.Manufacturer;

@@ -1,16 +1,9 @@
 using System.Web;
 using ALVITIA;
-using DK_PCL;
-using ALVITIA.Storage;
-using ALVITIA.Extensions;
 using Newtonsoft.Json.Linq;
 using ALVITIA.Ioc.Attributes;
-using ALVITIA.Media;
 using ALVITIA.Ioc;
-using ALVITIA.Diagnostics;
 using ALVITIA.Logging;
-using DK_Serialization;
-using ALVITIA.Web;
 
 
 namespace ALVITIA.Standard.Services {

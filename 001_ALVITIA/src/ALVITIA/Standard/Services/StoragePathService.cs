@@ -1,31 +1,13 @@
 using System;
-using ALVITIA.Diagnostics;
 using ALVITIA.Logging;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using System.Collections.Immutable;
 using ALVITIA;
-using DK_PCL;
 using ALVITIA.Ioc;
 using System.Net.Sockets;
 using System.Security.Cryptography;
-using DK_Serialization;
-using ALVITIA.Diagnostics.Devices;
-using ALVITIA.Diagnostics.Features;
 using System.Net.NetworkInformation;
-using ALVITIA.Media;
-using ALVITIA.Storage;
-using ALVITIA.Graphics;
-using ALVITIA.Notifications;
-using ALVITIA.Services.Auth.Connectors;
-using ALVITIA.Services.Auth.Connectors.SyvoNex;
-using ALVITIA.Services.Auth;
-using ALVITIA.Services.Connectors;
-using ALVITIA.Services.Connectors.Legacy.Param;
-using ALVITIA.Signals.Hardware;
-using ALVITIA.Signals.Ipc;
-using ALVITIA.Cameras;
-using ALVITIA.VideoPlayers;
 
 
 namespace ALVITIA.Standard.Services {

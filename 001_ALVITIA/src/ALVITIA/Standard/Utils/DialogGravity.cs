@@ -1,0 +1,9 @@
+namespace ALVITIA.Standard.Utils
+{
+    public enum DialogGravity
+    {
+        Center,
+        Top,
+        Bottom,
+    }
+}
