@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.IO;
+using ALVITIA.Ioc.Attributes;
 using ALVITIA.Standard;
 using ALVITIA.Standard.Services;
 using Xunit;
@@ -21,6 +22,17 @@ namespace ALVITIA.Tests
         public ImmutableArray<Server> StaticServers { get; set; } = ImmutableArray<Server>.Empty;
         public IReadOnlyList<Server> GetStaticServers() => StaticServers;
         public ServerCollection GetServerCollection() => new ServerCollection(StaticServers);
+    }
+
+    /// <summary>
+    /// The app's own translation: "#key" becomes "KEY", other texts stay. It replaces
+    /// NullTranslationService for every wrapper unless a test excludes the scope below.
+    /// </summary>
+    [ServiceScope("tests", "translation")]
+    public sealed class TestTranslationService : BaseService, ITranslationService
+    {
+        public bool CanTranslate(string text) => text != null && text.StartsWith("#");
+        public string Translate(string text) => text.Substring(1).ToUpperInvariant();
     }
 
     /// <summary>
