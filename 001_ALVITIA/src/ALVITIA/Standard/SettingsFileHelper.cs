@@ -11,9 +11,6 @@ namespace ALVITIA.Standard
     /// </summary>
     public static class SettingsFileHelper
     {
-        // Text that looks like a date must come back as it was written.
-        static readonly JsonSerializerSettings _json_settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
-
         public enum LoadStringResult
         {
             STRING_SUCCESS,
@@ -77,7 +74,7 @@ namespace ALVITIA.Standard
                 }
                 try
                 {
-                    value = JsonConvert.DeserializeObject<string>(content, _json_settings);
+                    value = JsonConvert.DeserializeObject<string>(content);
                 }
                 catch (JsonException)
                 {
