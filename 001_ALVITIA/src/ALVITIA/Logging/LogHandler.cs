@@ -22,14 +22,21 @@ namespace ALVITIA.Logging {
 
         protected override void Load() {
             new Thread(_run) { IsBackground = true, Name = "LogHandler" }.Start();
+            // A process that ends without shutting the wrapper down still writes its queued lines.
+            AppDomain.CurrentDomain.ProcessExit += _onProcessExit;
         }
 
         protected override void Unload() {
+            AppDomain.CurrentDomain.ProcessExit -= _onProcessExit;
             _is_stopped = true;
             _signal.Release();
             lock (_lock_console) {
                 _flush();
             }
+        }
+
+        void _onProcessExit(object sender, EventArgs e) {
+            Unload();
         }
 
         public BackgroundLoggingDisabledToken DisableBackgroundLogging() {
