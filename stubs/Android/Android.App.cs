@@ -3,7 +3,6 @@
 
 using Android.Content;
 using Android.Content.PM;
-using System.Reflection;
 
 namespace Android.App
 {
@@ -20,11 +19,8 @@ namespace Android.App
 
         static Context CreateDefaultContext()
         {
-            var package_name = Assembly.GetEntryAssembly()?.GetName().Name;
-            if (string.IsNullOrEmpty(package_name)) { package_name = "app"; }
-
-            var context = new Context(package_name);
-            var main_activity = new ComponentName(package_name, package_name + ".MainActivity");
+            var context = new Context();
+            var main_activity = new ComponentName(context.PackageName, context.PackageName + ".MainActivity");
             context.PackageManager.Activities.Add(new ResolveInfo(Intent.ActionMain, main_activity));
             return context;
         }
