@@ -148,6 +148,18 @@ public sealed class SettingsTests : TestBase
     }
 
     [Fact]
+    public void LockedFileIsReadAgain()
+    {
+        var w = NewWrapper();
+        w.Settings().Set("locked", "v1");
+        var held = new FileStream(Files(w, "LocalStandard").Single(), FileMode.Open, FileAccess.Read, FileShare.None);
+        var release = System.Threading.Tasks.Task.Delay(400).ContinueWith(_ => held.Dispose());
+        Assert.True(NewWrapper().Settings().TryGet("locked", out var v));
+        Is("v1", v);
+        release.Wait();
+    }
+
+    [Fact]
     public void RequireAppConfigLogged()
     {
         var w = NewWrapper();

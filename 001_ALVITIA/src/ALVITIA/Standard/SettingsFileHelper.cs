@@ -44,7 +44,7 @@ namespace ALVITIA.Standard
         }
 
         /// <summary>
-        /// Reads the first path that exists.
+        /// Reads the first path that exists. Exceptions of the read are not caught here.
         /// </summary>
         public static void Load(Wrapper wrapper, string[] paths, int attempt, out string value, out LoadStringResult result)
         {
@@ -55,17 +55,9 @@ namespace ALVITIA.Standard
                 {
                     continue;
                 }
-                string content;
-                try
-                {
-                    content = File.ReadAllText(path, Encoding.UTF8);
-                }
-                catch (Exception e)
-                {
-                    Log.Warning($"Reading the setting file {path} failed (attempt {attempt}): {e.Message}");
-                    result = LoadStringResult.UNKNOWN_ERROR;
-                    return;
-                }
+                // A read that throws (e.g. the file is held open elsewhere) reaches the caller,
+                // which tries again.
+                var content = File.ReadAllText(path, Encoding.UTF8);
                 if (content.Length == 0)
                 {
                     value = string.Empty;
