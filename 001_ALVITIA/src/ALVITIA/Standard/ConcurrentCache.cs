@@ -21,7 +21,7 @@ namespace ALVITIA.Standard
 
         internal ConcurrentCache()
         {
-            InternalCaches.Register(wrapper_id =>
+            InternalCaches.Resets.Register(wrapper_id =>
             {
                 foreach (var key in _entries.Keys)
                 {

@@ -16,19 +16,11 @@ namespace ALVITIA.Standard
     /// </summary>
     public static class Reference
     {
-        static ImmutableArray<Action<WrapperIdentifier>> _resets = ImmutableArray<Action<WrapperIdentifier>>.Empty;
-
-        internal static void Register(Action<WrapperIdentifier> reset)
-        {
-            ImmutableInterlocked.Update(ref _resets, r => r.Add(reset));
-        }
+        internal static readonly WrapperResets Resets = new WrapperResets();
 
         public static void Reset(Wrapper wrapper, ReferenceFlags flags)
         {
-            foreach (var reset in _resets)
-            {
-                reset(wrapper.Id);
-            }
+            Resets.Run(wrapper.Id);
         }
     }
 
@@ -38,18 +30,31 @@ namespace ALVITIA.Standard
     /// </summary>
     public static class InternalCaches
     {
-        static ImmutableArray<Action<WrapperIdentifier>> _resets = ImmutableArray<Action<WrapperIdentifier>>.Empty;
+        internal static readonly WrapperResets Resets = new WrapperResets();
 
-        internal static void Register(Action<WrapperIdentifier> reset)
+        public static void Reset(Wrapper wrapper)
+        {
+            Resets.Run(wrapper.Id);
+        }
+    }
+
+    /// <summary>
+    /// The actions that drop what per-wrapper values hold for one wrapper.
+    /// </summary>
+    internal sealed class WrapperResets
+    {
+        ImmutableArray<Action<WrapperIdentifier>> _resets = ImmutableArray<Action<WrapperIdentifier>>.Empty;
+
+        public void Register(Action<WrapperIdentifier> reset)
         {
             ImmutableInterlocked.Update(ref _resets, r => r.Add(reset));
         }
 
-        public static void Reset(Wrapper wrapper)
+        public void Run(WrapperIdentifier wrapper_id)
         {
             foreach (var reset in _resets)
             {
-                reset(wrapper.Id);
+                reset(wrapper_id);
             }
         }
     }

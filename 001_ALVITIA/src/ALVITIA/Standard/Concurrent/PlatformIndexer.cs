@@ -15,7 +15,7 @@ namespace ALVITIA.Standard.Concurrent
         public PlatformIndexer(Func<Wrapper, T> factory)
         {
             _factory = factory;
-            Reference.Register(wrapper_id => _values.TryRemove(wrapper_id, out _));
+            Reference.Resets.Register(wrapper_id => _values.TryRemove(wrapper_id, out _));
         }
 
         public T this[Wrapper wrapper]
