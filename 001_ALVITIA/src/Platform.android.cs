@@ -92,6 +92,9 @@ public static partial class Platform
                 using (cancelToken.Register(() => { tcs.TrySetCanceled(); }))
                 {
                     ActivityStateChanged += handler;
+                    // An activity that came between the first check and the subscription.
+                    var activity = CurrentActivity;
+                    if (activity != null) { tcs.TrySetResult(activity); }
                     // The continuation may run on a pool thread, so callers must marshal UI work
                     // back themselves.
                     return await tcs.Task.ConfigureAwait(false);

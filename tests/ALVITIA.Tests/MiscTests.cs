@@ -80,10 +80,17 @@ namespace ALVITIA.Tests
             Assert.Equal(level, ("{\"level\":" + value + "}").FromJson<Holder>().Level);
         }
 
+        public class NullableHolder
+        {
+            [JsonConverter(typeof(BetterEnumConverter))]
+            public Level? Level { get; set; } = MiscTests.Level.Mid;
+        }
+
         [Fact]
-        public void BetterEnumConverter_rejects_unknown_text_like_StringEnumConverter()
+        public void BetterEnumConverter_rejects_unknown_text_like_StringEnumConverter_and_reads_null_into_a_nullable_enum()
         {
             Assert.Throws<JsonSerializationException>(() => "{\"level\":\"nope\"}".FromJson<Holder>());
+            Assert.Null("{\"level\":null}".FromJson<NullableHolder>().Level);
         }
 
         [Fact]

@@ -103,10 +103,10 @@ namespace ALVITIA.Tests
         }
 
         [Fact]
-        public void ServerClusterOption_SerializesEnumNameAndDeserializes()
+        public void ServerClusterOption_RoundTripsThroughSerialize()
         {
-            Assert.Equal("None", ServerClusterOption.Serialize(default));
-            Assert.False(ServerClusterOption.Deserialize("").HasValue);
+            Assert.False(ServerClusterOption.Deserialize(ServerClusterOption.Serialize(default)).HasValue);
+            Assert.Equal("3", ServerClusterOption.Serialize(new ServerClusterOption { HasValue = true, ServerClusterId = (ServerClusterIdentifier)3 }));
             var three = ServerClusterOption.Deserialize("3");
             Assert.True(three.HasValue);
             Assert.Equal((ServerClusterIdentifier)3, three.ServerClusterId);
@@ -144,6 +144,8 @@ namespace ALVITIA.Tests
             Assert.Null(ServerSpecificUser.Deserialize(w, ""));
             Assert.True(u == new ServerSpecificUser { user_guid = "g-1", server_id = (ServerIdentifier)6 });
             Assert.False(u == bare);
+            var nameless = new ServerSpecificUser();
+            Assert.True(nameless.Equals((object)nameless) && nameless.Equals((object)new ServerSpecificUser()));
         }
     }
 }

@@ -28,11 +28,11 @@ namespace ALVITIA.Standard
         }
 
         /// <summary>
-        /// Writes the enum name, not the number, and ignores HasValue.
+        /// Writes the cluster id as a number, or empty text when HasValue is false, as Deserialize reads it.
         /// </summary>
         public static String Serialize(ServerClusterOption value)
         {
-            return value.ServerClusterId.ToString();
+            return value.HasValue ? ((byte)value.ServerClusterId).ToString() : string.Empty;
         }
 
         /// <summary>

@@ -337,7 +337,7 @@ namespace ALVITIA.Standard
 		/// <param name="other">The other value.</param>
 		/// <returns>Whether the object is equal to this instance.</returns>
 		public bool Equals(IServerSpecificUser other)
-			=> (other != null) && (this.user_guid == other.user_guid);
+			=> (other != null) && (((IServerSpecificUser)this).user_guid == other.user_guid);
 
 		/// <summary>
 		/// See <see cref="IEquatable{T}.Equals(T)"/>.
@@ -351,7 +351,7 @@ namespace ALVITIA.Standard
 		/// See <see cref="System.Object.GetHashCode"/>.
 		/// </summary>
 		/// <returns>A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table.</returns>
-		public override int GetHashCode() => this.user_guid?.GetHashCode() ?? 0;
+		public override int GetHashCode() => ((IServerSpecificUser)this).user_guid.GetHashCode();
 
 		/// <summary>
 		/// See <see cref="IComparable{T}.CompareTo(T)"/>.
@@ -360,11 +360,10 @@ namespace ALVITIA.Standard
 		/// <returns>An integer value indicating whether this <see cref="IServerSpecificUser"/> compares equal to, less than, or greater than object <paramref name="other"/>.</returns>
 		public int CompareTo([AllowNull] IServerSpecificUser other)
 		{
-			// A null own GUID compares equal to anything; a null other, or a null GUID on it,
-			// counts as empty.
+			// A null GUID on either side, or a null other, counts as empty.
 			var this_guid = this.user_guid;
 			if (this_guid == null) {
-				return 0;
+				this_guid = string.Empty;
 			}
 
 			var other_guid = other?.user_guid ?? string.Empty;
