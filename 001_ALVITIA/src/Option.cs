@@ -110,21 +110,21 @@ public class Option : Item, IEquatable<Option>, IComparable<Option>, IComparable
     /// </summary>
     private long _searchRankingInternal(string search_term, SearchOptions search_options)
     {
-        if (this._temp == null)
+        if (this._lowerSearchLabel == null)
         {
-            this._temp = this._getSearchLabel().ToLower() ?? string.Empty;
+            this._lowerSearchLabel = this._getSearchLabel().ToLower() ?? string.Empty;
         }
 
         // The rank is the length of the term when it is found and 0 otherwise, e.g. "ab" found
         // gives 2. The term is compared as given against the lowered label.
-        return this._temp.Contains(search_term) ? search_term.Length : 0;
+        return this._lowerSearchLabel.Contains(search_term) ? search_term.Length : 0;
     }
 
     protected virtual string _getSearchLabel() => this.Title + (string)this.Key;
 
     protected override long _searchRanking(string search_term, SearchOptions search_options) => this._searchRankingInternal(search_term, search_options);
 
-    private string? _temp;
+    private string? _lowerSearchLabel;
 
     #endregion
 

@@ -34,18 +34,18 @@ namespace ALVITIA.Standard
         {
             // check for multiple servers with the same ID
 
-            HashSet<ServerIdentifier> dict_id = new HashSet<ServerIdentifier>();
+            HashSet<ServerIdentifier> seen_ids = new HashSet<ServerIdentifier>();
             // A duplicate id ends the process instead of throwing; ToImmutableDictionary below
             // would otherwise throw on it.
             foreach (var srvr in list)
             {
-                if (dict_id.Contains(srvr.ServerId))
+                if (seen_ids.Contains(srvr.ServerId))
                 {
                     Log.Fatal("MULTIPLE SERVERS HAVE THE SAME ID! THIS CAN CAUSE UNFORESEEABLE CONSEQUENCES!!!");
                     Environment.Exit(1);
                 }
 
-                dict_id.Add(srvr.ServerId);
+                seen_ids.Add(srvr.ServerId);
             }
 
             _list = list.ToImmutableArray();
@@ -122,18 +122,18 @@ namespace ALVITIA.Standard
         {
             // check for multiple serverclusters with the same ID
 
-            HashSet<ServerClusterIdentifier> dict_id = new HashSet<ServerClusterIdentifier>();
+            HashSet<ServerClusterIdentifier> seen_ids = new HashSet<ServerClusterIdentifier>();
             // A duplicate id ends the process instead of throwing; ToImmutableDictionary below
             // would otherwise throw on it.
             foreach (var srvr in list)
             {
-                if (dict_id.Contains(srvr.ServerClusterId))
+                if (seen_ids.Contains(srvr.ServerClusterId))
                 {
                     Log.Fatal("MULTIPLE SERVER CLUSTERS HAVE THE SAME ID! THIS CAN CAUSE UNFORESEEABLE CONSEQUENCES!!!");
                     Environment.Exit(1);
                 }
 
-                dict_id.Add(srvr.ServerClusterId);
+                seen_ids.Add(srvr.ServerClusterId);
             }
 
             _list = list.ToImmutableArray();
