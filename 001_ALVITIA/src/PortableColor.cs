@@ -98,12 +98,7 @@ public class PortableColor : IEquatable<PortableColor>
     /// </summary>
     public static PortableColor FromRgba(int r, int g, int b, int a)
     {
-        var R = r / 255.0;
-        var G = g / 255.0;
-        var B = b / 255.0;
-        var A = a / 255.0;
-
-        return new PortableColor(R, G, B, A);
+        return new PortableColor(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
     }
 
     public static PortableColor FromRgb(int r, int g, int b)

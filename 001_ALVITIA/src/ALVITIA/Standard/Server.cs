@@ -84,12 +84,6 @@ namespace ALVITIA.Standard
 				return (null, errors);
 			}
 
-			var server_id = this.server_id;
-			var parent_server_id = this.parent_server_id;
-			var tenant_id = this.tenant_id;
-			var tenant_name = this.tenant_name;
-			var subtenant_name = this.subtenant_name;
-			var project_name = this.project_name;
 			// The lambda reads this.base_url when called, not now, so the Server keeps this
 			// ServerJson alive and follows later changes to its base_url. The path hint is
 			// ignored.
@@ -97,30 +91,25 @@ namespace ALVITIA.Standard
 			// With no api_url the base function itself is reused, so GetServerApiUrl returns the
 			// base URL unchanged for such servers and never derives an "api." host.
 			var api_url_func = (!string.IsNullOrEmpty(this.api_url)) ? new UrlFunc(p => this.api_url) : base_url_func;
-			var upload_logs = this.upload_logs;
-			var upload_rows = this.upload_rows;
-			var upload_files = this.upload_files;
-			var download_rows = this.download_rows;
-			var download_files = this.download_files;
 			// A missing list becomes an empty array rather than a default ImmutableArray, which
 			// would throw when enumerated.
 			var unsynchronized_tables = this.unsynchronized_tables is null ? ImmutableArray<string>.Empty : this.unsynchronized_tables.ToImmutableArray();
 
 			// Return a valid server
 			return (new Server(
-				server_id, 
-				parent_server_id, 
-				tenant_id, 
-				tenant_name,
-				subtenant_name, 
-				project_name,
+				this.server_id, 
+				this.parent_server_id, 
+				this.tenant_id, 
+				this.tenant_name,
+				this.subtenant_name, 
+				this.project_name,
 				base_url_func,
 				api_url_func,
-				upload_logs: upload_logs, 
-				upload_rows: upload_rows, 
-				upload_files: upload_files, 
-				download_rows: download_rows, 
-				download_files: download_files, 
+				upload_logs: this.upload_logs, 
+				upload_rows: this.upload_rows, 
+				upload_files: this.upload_files, 
+				download_rows: this.download_rows, 
+				download_files: this.download_files, 
 				unsynchronized_tables: unsynchronized_tables), errors);
 		}
 	}
@@ -214,20 +203,19 @@ namespace ALVITIA.Standard
 		static string _formatTenantName(string value)
 		{
 			if (!(value is null)) {
-				var v = value;
-				if (v.Length > 3) {
+				if (value.Length > 3) {
 					// If it's longer than three characters
 					// it's probably a 
 					// proper word, so uppercase first
 
-					return v.UppercaseFirst();
+					return value.UppercaseFirst();
 				}
 				else {
 					// If it's three characters or less, it
 					// is likely an acronym, so uppercase 
 					// all
 
-					return v.ToUpper();
+					return value.ToUpper();
 				}
 			}
 			else {
@@ -261,8 +249,7 @@ namespace ALVITIA.Standard
 			// Fall back to the URL received at startup if the 
 			// server specific override doesn't exist or returns
 			// an empty string
-			var storage_retval = this._base_url_func(path_hint);
-			return storage_retval;
+			return this._base_url_func(path_hint);
 		}
 
 		/// <summary>

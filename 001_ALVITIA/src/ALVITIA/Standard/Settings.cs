@@ -459,7 +459,6 @@ namespace ALVITIA.Standard {
                 // The user, language and hardware details are read even when p.Differentiated is
                 // null and none of them are logged.
                 var user = _wrapper.GetCurrentUser();
-                var guid = user.user_guid;
                 var user_company = user.user_companies.DefaultValue;
                 var user_role = user.user_roles.DefaultValue;
                 var app_name = Platform.ApplicationDetails.AppNameShort;
