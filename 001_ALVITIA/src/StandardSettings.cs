@@ -6,7 +6,7 @@ public static class StandardSettings
     /// Key of the configured server details, stored as JSON.
     /// </summary>
     /// <remarks>
-    /// This attribute has reference to the class <see cref="ServerConfiguration"/>.
+    /// This attribute has reference to the class <see cref="ServerJson"/>.
     /// </remarks>
     public static readonly SettingsKey ServersJson = "servers.json";
 

@@ -73,7 +73,7 @@ namespace ALVITIA.Standard
 		string IServerSpecificUser.user_name_default => this.user_name_default ?? string.Empty; // Ignore in Serialization
 		#endregion
 
-		#region Serialization (See UserSerialization.cs)
+		#region Serialization (See UserSerializationExtensions.cs)
 		/// <summary>
 		/// Fields are stored by position between copies of this separator, so no stored value may
 		/// contain it; one that did would shift every later field on reading.
@@ -179,7 +179,7 @@ namespace ALVITIA.Standard
 			sb.Append(UserSerializationExtensions.StoreStrings(value.user_teams.Values) ?? string.Empty);
 			sb.Append(_serialization_separator);
 
-			sb.Append(((long)value.user_inactivity_timeout_app).ToString());
+			sb.Append(value.user_inactivity_timeout_app.ToString());
 			sb.Append(_serialization_separator);
 
 			return sb.ToString();
